@@ -57,7 +57,7 @@ public static class Level
         Engine.Load("Level");
     }
 
-    public static string State(float time)
+    private static string State(float time)
     {
         GameObject camera = GameObject.Find("/Main Camera"), ship = GameObject.Find("/Player"), boss = GameObject.Find("/Boss");
         string shipState = "destroyed";

@@ -46,11 +46,9 @@ namespace UnityEngine
                 {
                     BoxCollider2D a = colliders[i], b = colliders[j];
                     Vector3 gap = a.transform.position - b.transform.position;
-                    if (Math.Abs(gap.x) * 2f >= a.size.x + b.size.x || Math.Abs(gap.y) * 2f >= a.size.y + b.size.y || !now.Add((a, b)))
-                    {
-                        continue;
-                    }
-                    if (!touching.Contains((a, b)) && (a.GetComponent<Rigidbody2D>() != null || b.GetComponent<Rigidbody2D>() != null))
+                    bool overlap = Math.Abs(gap.x) * 2f < a.size.x + b.size.x && Math.Abs(gap.y) * 2f < a.size.y + b.size.y;
+                    if (overlap && now.Add((a, b)) && !touching.Contains((a, b))
+                        && (a.GetComponent<Rigidbody2D>() != null || b.GetComponent<Rigidbody2D>() != null))
                     {
                         Send(a.gameObject.components.OfType<MonoBehaviour>(), "OnCollisionEnter2D", new Collision2D { gameObject = b.gameObject });
                         Send(b.gameObject.components.OfType<MonoBehaviour>(), "OnCollisionEnter2D", new Collision2D { gameObject = a.gameObject });
