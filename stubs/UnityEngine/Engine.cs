@@ -57,7 +57,7 @@ namespace UnityEngine
             }
             touching = now;
             Send(Object.FindObjectsOfType<MonoBehaviour>(), "Update");
-            foreach (var gameObject in destroyed.ToArray())
+            foreach (var gameObject in destroyed)
             {
                 gameObject.transform.parent = null;
                 Remove(gameObject);
