@@ -7,6 +7,7 @@ using UnityEngine;
 public class BombScript : MonoBehaviour
 {
     private float timer;
+    private bool detonated;
 
     public GameObject bombSprite;
 
@@ -33,6 +34,13 @@ public class BombScript : MonoBehaviour
 
     void Detonate()
     {
+        // Destroy waits for the end of the frame, so the bomb explodes only once.
+        if (this.detonated)
+        {
+            return;
+        }
+        this.detonated = true;
+
         GameObject gameObject = (GameObject)Instantiate(Resources.Load<GameObject>("Prefabs/Explosion"));
         ExplosionScript thisScript = gameObject.GetComponent<ExplosionScript>();
         thisScript.force = 10f;

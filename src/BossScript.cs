@@ -44,7 +44,13 @@ public class BossScript : MonoBehaviour
     void UpdateSoundVolume()
     {
         float volume = 0;
-        float distance = Vector3.Distance(GameObject.Find("/Player").transform.position, transform.position);
+        GameObject player = GameObject.Find("/Player");
+        // Once the ship is destroyed the volume stays as it was.
+        if (player == null)
+        {
+            return;
+        }
+        float distance = Vector3.Distance(player.transform.position, transform.position);
         float minDistance = 20;
         float maxDistance = 30;
         

@@ -44,6 +44,12 @@ public class PlayerScript : MonoBehaviour
 
     public void TakeDamage(float damage)
     {
+        // Destroy waits for the end of the frame, so a later hit in the same frame is ignored.
+        if (this.health <= 0f)
+        {
+            return;
+        }
+
         this.health -= damage;
 
         // Arms the red flash for 0.3 s; FixedUpdate counts it down.

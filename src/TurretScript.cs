@@ -25,6 +25,12 @@ public class TurretScript : MonoBehaviour
 
     public void TakeDamage(float damage)
     {
+        // Destroy waits for the end of the frame, so a later hit in the same frame is ignored.
+        if (this.health <= 0f)
+        {
+            return;
+        }
+
         this.health -= damage;
 
         // Arms the red flash for 0.3 s; FixedUpdate counts it down.
@@ -113,7 +119,8 @@ public class TurretScript : MonoBehaviour
         this.turretActive = true;
 
         //Turret is only valid when close to the player's field of influence
-        if (Vector3.Distance(a: GameObject.Find("/Player").transform.position, b: transform.position) > this.rangeLimit)
+        GameObject player = GameObject.Find("/Player");
+        if (player == null || Vector3.Distance(a: player.transform.position, b: transform.position) > this.rangeLimit)
         {
             this.turretActive = false;
         }

@@ -176,9 +176,13 @@ public class GameTests
     [Fact]
     public void TouchingAWallDestroysTheShip()
     {
+        var errors = new StringWriter();
+        Console.SetError(errors);
         GameObject.Find("/Player").transform.position = new Vector3(0f, 5.3f, 0f);
         Run(0.02f);
         Assert.Null(GameObject.Find("/Player"));
+        Run(0.1f);
+        Assert.Empty(errors.ToString());
     }
 
     [Fact]
