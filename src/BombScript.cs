@@ -41,7 +41,7 @@ public class BombScript : MonoBehaviour
         }
         this.detonated = true;
 
-        GameObject gameObject = (GameObject)Instantiate(Resources.Load<GameObject>("Prefabs/Explosion"));
+        GameObject gameObject = Instantiate(Resources.Load<GameObject>("Prefabs/Explosion"));
         ExplosionScript thisScript = gameObject.GetComponent<ExplosionScript>();
         thisScript.force = 10f;
         gameObject.transform.position = transform.position;

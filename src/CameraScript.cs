@@ -91,10 +91,10 @@ public class CameraScript : MonoBehaviour
 
         if (this.moveRight == true)
         {
-            this.theTransform.position = this.theTransform.position + (Vector3)(transform.right * Time.deltaTime * this.moveSpeed);
+            this.theTransform.position = this.theTransform.position + transform.right * Time.deltaTime * this.moveSpeed;
             // Moves the stored position by the same amount so it stays in step with the moving
             // camera.
-            this.positionWithoutShakes = this.positionWithoutShakes + (Vector3)(transform.right * Time.deltaTime * this.moveSpeed);
+            this.positionWithoutShakes = this.positionWithoutShakes + transform.right * Time.deltaTime * this.moveSpeed;
         }
     }
 

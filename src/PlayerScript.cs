@@ -59,7 +59,7 @@ public class PlayerScript : MonoBehaviour
         if (this.health <= 0f)
         {
             //explode and remove
-            GameObject gameObject = (GameObject)Instantiate(Resources.Load<GameObject>("Prefabs/Explosion"));
+            GameObject gameObject = Instantiate(Resources.Load<GameObject>("Prefabs/Explosion"));
             ExplosionScript thisScript = gameObject.GetComponent<ExplosionScript>();
             thisScript.force = 30f;
             gameObject.transform.position = transform.position;
@@ -94,7 +94,7 @@ public class PlayerScript : MonoBehaviour
 
     private void CreateBomb()
     {
-        GameObject gameObject = (GameObject)Instantiate(Resources.Load<GameObject>("Prefabs/Bomb"));
+        GameObject gameObject = Instantiate(Resources.Load<GameObject>("Prefabs/Bomb"));
         Rigidbody2D rigidBody2D = gameObject.GetComponent<Rigidbody2D>();
         BombScript bombScript = gameObject.GetComponent<BombScript>();
 
@@ -162,7 +162,7 @@ public class PlayerScript : MonoBehaviour
         theTransform.rotation = Quaternion.Euler(x: 0f,y: 0f,z: this.rotation);
         // Moves along the new facing after rotation is applied, so speed acts in the heading
         // direction.
-        theTransform.position = theTransform.position + (Vector3)(transform.right * Time.deltaTime * this.speed);
+        theTransform.position = theTransform.position + transform.right * Time.deltaTime * this.speed;
 
         //Controls
         float ay; float ax;

@@ -20,7 +20,7 @@ public class StarFieldScript : MonoBehaviour
 
     private void CreateElement(Sprite sprite, Vector3 targetPosition)
     {
-        GameObject gameObject = (GameObject)Instantiate(Resources.Load<GameObject>("Prefabs/StarFieldElement"));
+        GameObject gameObject = Instantiate(Resources.Load<GameObject>("Prefabs/StarFieldElement"));
         SpriteRenderer thisSpriteRenderer = gameObject.GetComponent<SpriteRenderer>();
         thisSpriteRenderer.sprite = sprite;
         // Parented to this object so every element follows this transform.

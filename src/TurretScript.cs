@@ -40,7 +40,7 @@ public class TurretScript : MonoBehaviour
         if (this.health <= 0f)
         {
             //explode and remove
-            GameObject gameObject = (GameObject)Instantiate(Resources.Load<GameObject>("Prefabs/Explosion"));
+            GameObject gameObject = Instantiate(Resources.Load<GameObject>("Prefabs/Explosion"));
             ExplosionScript thisScript = gameObject.GetComponent<ExplosionScript>();
             thisScript.force = 20f;
             gameObject.transform.position = transform.position;
@@ -70,7 +70,7 @@ public class TurretScript : MonoBehaviour
     {
         GameObject prefab = Resources.Load<GameObject>("Prefabs/Bomb");
 
-        GameObject gameObject = (GameObject)Instantiate(original: prefab);
+        GameObject gameObject = Instantiate(original: prefab);
         Rigidbody2D rigidBody2D = gameObject.GetComponent<Rigidbody2D>();
         BombScript bombScript = gameObject.GetComponent<BombScript>();
 
@@ -83,7 +83,7 @@ public class TurretScript : MonoBehaviour
         // Extra 90° turn so the bomb sprite lines up with the pipe's up direction.
         gameObject.transform.Rotate(xAngle: 0, yAngle: 0, zAngle: 90);
         // Force along the pipe's up axis, which PointTurretAtPlayer aims at the player.
-        rigidBody2D.AddForce(force: (Vector2)this.turretPipeEndPointGameObject.transform.up * Time.deltaTime * 20000f);
+        rigidBody2D.AddForce(force: this.turretPipeEndPointGameObject.transform.up * Time.deltaTime * 20000f);
     }
 
     private bool showDamageState = false;
