@@ -41,11 +41,11 @@ public class BombScript : MonoBehaviour
         }
         this.detonated = true;
 
-        GameObject gameObject = Instantiate(Resources.Load<GameObject>("Prefabs/Explosion"));
-        ExplosionScript thisScript = gameObject.GetComponent<ExplosionScript>();
-        thisScript.force = 10f;
-        gameObject.transform.position = transform.position;
-        gameObject.transform.rotation = transform.rotation;
+        GameObject explosion = Instantiate(Resources.Load<GameObject>("Prefabs/Explosion"));
+        ExplosionScript explosionScript = explosion.GetComponent<ExplosionScript>();
+        explosionScript.force = 10f;
+        explosion.transform.position = transform.position;
+        explosion.transform.rotation = transform.rotation;
 
         Destroy(gameObject: this.gameObject, t: 0f);
     }

@@ -59,11 +59,11 @@ public class PlayerScript : MonoBehaviour
         if (this.health <= 0f)
         {
             //explode and remove
-            GameObject gameObject = Instantiate(Resources.Load<GameObject>("Prefabs/Explosion"));
-            ExplosionScript thisScript = gameObject.GetComponent<ExplosionScript>();
-            thisScript.force = 30f;
-            gameObject.transform.position = transform.position;
-            gameObject.transform.rotation = transform.rotation;
+            GameObject explosion = Instantiate(Resources.Load<GameObject>("Prefabs/Explosion"));
+            ExplosionScript explosionScript = explosion.GetComponent<ExplosionScript>();
+            explosionScript.force = 30f;
+            explosion.transform.position = transform.position;
+            explosion.transform.rotation = transform.rotation;
 
             GameObject cameraGameObject = GameObject.Find(name: "/Main Camera");
 
@@ -94,13 +94,13 @@ public class PlayerScript : MonoBehaviour
 
     private void CreateBomb()
     {
-        GameObject gameObject = Instantiate(Resources.Load<GameObject>("Prefabs/Bomb"));
-        Rigidbody2D rigidBody2D = gameObject.GetComponent<Rigidbody2D>();
-        BombScript bombScript = gameObject.GetComponent<BombScript>();
+        GameObject bomb = Instantiate(Resources.Load<GameObject>("Prefabs/Bomb"));
+        Rigidbody2D rigidBody2D = bomb.GetComponent<Rigidbody2D>();
+        BombScript bombScript = bomb.GetComponent<BombScript>();
 
         bombScript.timeToLive = 4f;
-        gameObject.transform.position = GameObject.Find("/Player/ShipSprite/BombHatch").transform.position;
-        gameObject.transform.rotation = GameObject.Find("/Player/ShipSprite/BombHatch").transform.rotation;
+        bomb.transform.position = GameObject.Find("/Player/ShipSprite/BombHatch").transform.position;
+        bomb.transform.rotation = GameObject.Find("/Player/ShipSprite/BombHatch").transform.rotation;
 
         // Launch force grows with current speed, so bombs dropped at a higher speed travel
         // further.

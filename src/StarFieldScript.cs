@@ -20,13 +20,13 @@ public class StarFieldScript : MonoBehaviour
 
     private void CreateElement(Sprite sprite, Vector3 targetPosition)
     {
-        GameObject gameObject = Instantiate(Resources.Load<GameObject>("Prefabs/StarFieldElement"));
-        SpriteRenderer thisSpriteRenderer = gameObject.GetComponent<SpriteRenderer>();
-        thisSpriteRenderer.sprite = sprite;
+        GameObject element = Instantiate(Resources.Load<GameObject>("Prefabs/StarFieldElement"));
+        SpriteRenderer spriteRenderer = element.GetComponent<SpriteRenderer>();
+        spriteRenderer.sprite = sprite;
         // Parented to this object so every element follows this transform.
-        gameObject.transform.parent = transform;
+        element.transform.parent = transform;
 
-        gameObject.transform.position = targetPosition;
+        element.transform.position = targetPosition;
     }
 
     // Use this for initialization

@@ -40,11 +40,11 @@ public class TurretScript : MonoBehaviour
         if (this.health <= 0f)
         {
             //explode and remove
-            GameObject gameObject = Instantiate(Resources.Load<GameObject>("Prefabs/Explosion"));
-            ExplosionScript thisScript = gameObject.GetComponent<ExplosionScript>();
-            thisScript.force = 20f;
-            gameObject.transform.position = transform.position;
-            gameObject.transform.rotation = transform.rotation;
+            GameObject explosion = Instantiate(Resources.Load<GameObject>("Prefabs/Explosion"));
+            ExplosionScript explosionScript = explosion.GetComponent<ExplosionScript>();
+            explosionScript.force = 20f;
+            explosion.transform.position = transform.position;
+            explosion.transform.rotation = transform.rotation;
 
             Destroy(gameObject: this.gameObject, t: 0f);
         }
@@ -70,18 +70,18 @@ public class TurretScript : MonoBehaviour
     {
         GameObject prefab = Resources.Load<GameObject>("Prefabs/Bomb");
 
-        GameObject gameObject = Instantiate(original: prefab);
-        Rigidbody2D rigidBody2D = gameObject.GetComponent<Rigidbody2D>();
-        BombScript bombScript = gameObject.GetComponent<BombScript>();
+        GameObject bomb = Instantiate(original: prefab);
+        Rigidbody2D rigidBody2D = bomb.GetComponent<Rigidbody2D>();
+        BombScript bombScript = bomb.GetComponent<BombScript>();
 
         // Marks the bomb as a turret bomb so it only damages the player and gets the second
         // sprite.
         bombScript.playerBomb = false;
 
-        gameObject.transform.position = this.turretPipeEndPointGameObject.transform.position;
-        gameObject.transform.rotation = this.turretPipeEndPointGameObject.transform.rotation;
+        bomb.transform.position = this.turretPipeEndPointGameObject.transform.position;
+        bomb.transform.rotation = this.turretPipeEndPointGameObject.transform.rotation;
         // Extra 90° turn so the bomb sprite lines up with the pipe's up direction.
-        gameObject.transform.Rotate(xAngle: 0, yAngle: 0, zAngle: 90);
+        bomb.transform.Rotate(xAngle: 0, yAngle: 0, zAngle: 90);
         // Force along the pipe's up axis, which PointTurretAtPlayer aims at the player.
         rigidBody2D.AddForce(force: this.turretPipeEndPointGameObject.transform.up * Time.deltaTime * 20000f);
     }
