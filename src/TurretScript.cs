@@ -52,10 +52,8 @@ public class TurretScript : MonoBehaviour
 
     private void PointTurretAtPlayer()
     {
-        GameObject objectReference = this.turretPipeGameObject;
-
         //Find the vector and point turret to it
-        var dir = GameObject.Find("/Player").transform.position - objectReference.transform.position;
+        var dir = GameObject.Find("/Player").transform.position - this.turretPipeGameObject.transform.position;
 
         // Atan2 gives the angle from the +x axis; subtracting 90 points the pipe's local up along
         // dir.
@@ -63,7 +61,7 @@ public class TurretScript : MonoBehaviour
 
         var q = Quaternion.AngleAxis(angle, Vector3.forward);
         // Turns only part of the way each step, so the aim trails a fast-moving player.
-        this.turretPipeGameObject.transform.rotation = Quaternion.Slerp(objectReference.transform.rotation, q, Time.deltaTime * this.rotationSpeed);
+        this.turretPipeGameObject.transform.rotation = Quaternion.Slerp(this.turretPipeGameObject.transform.rotation, q, Time.deltaTime * this.rotationSpeed);
     }
 
     private void Fire()
